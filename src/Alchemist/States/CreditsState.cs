@@ -1,0 +1,46 @@
+using Reactor;
+using Alchemy;
+using Microsoft.Xna.Framework.Input;
+
+namespace Alchemy
+{
+    public class CreditsState : State
+    {
+        private bool started = false;
+        private float y = REngine.Instance.GetViewport().Height;
+
+        public override void Render()
+        {
+        }
+
+        public override void Reset()
+        {
+        }
+
+        public override void Render2D()
+        {
+            float x = ((float)REngine.Instance.GetViewport().Width / 2.0f);
+            x = x - (720 / 2);
+            RScreen2D.Instance.Draw_Texture2D(Textures.Credits, (int)x, (int)y, (int)(720), (int)1280, 1, 1);
+        }
+
+        public override void Update()
+        {
+            bool item1 = RInput.Instance.GetControllerState(GameState.game.PlayerIndex).IsButtonDown(Buttons.A);
+            
+            if (!started)
+            {
+                y = REngine.Instance.GetViewport().Height;
+                started = true;
+            }
+            else
+            {
+                y -= 0.8f;
+                if (y < -1 * (1280) || (item1 && y < REngine.Instance.GetViewport().Height / 1.2))
+                {
+                    GameState.game.Exit();
+                }
+            }
+        }
+    }
+}
