@@ -53,6 +53,11 @@ namespace Alchemy
 
         public R2DVECTOR PlayerMousePos;
 
+        public bool IsTrialMode()
+        {
+            return Guide.IsTrialMode;
+        }
+
         /// <summary>
         /// LoadContent will be called once per game and is the place to load
         /// all of your content.
@@ -68,7 +73,7 @@ namespace Alchemy
             Textures.Cursor = textures.LoadTexture("Textures\\cursor", "Cursor", CONST_RTEXTURE_TYPE.CONST_RTEXTURE_TYPE_2D);
             Textures.PaperBackground = textures.LoadTexture("Textures\\paperbg", "paperbg", CONST_RTEXTURE_TYPE.CONST_RTEXTURE_TYPE_2D);
             //Load the fonts
-            Fonts.ReiserFont = screen.Create_TextureFont("ReiserFont", "Fonts\\ReiserFont");
+            Fonts.BravavoFont = screen.Create_TextureFont("ReiserFont", "Fonts\\ReiserFont");
 
             System.Threading.Thread thread = new System.Threading.Thread(delegate()
             {

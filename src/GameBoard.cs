@@ -271,9 +271,9 @@ namespace Alchemy
                 {
                     Player2.Render(ref p2Position);
                     if (turn)
-                        RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)p1Position.X + 105, (int)p1Position.Y + 260, playerMoveTimer.ToString());
+                        RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)p1Position.X + 105, (int)p1Position.Y + 260, playerMoveTimer.ToString());
                     else
-                        RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)p2Position.X + 105, (int)p2Position.Y + 260, playerMoveTimer.ToString());
+                        RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)p2Position.X + 105, (int)p2Position.Y + 260, playerMoveTimer.ToString());
                 }
 
                 for (int y = 0; y < Instance.height; y++)
@@ -1028,7 +1028,7 @@ namespace Alchemy
                 SelectionX = -1;
                 SelectionY = -1;
                 InSelection = false;
-                scores.AddMessage("Lost Your Turn!", new R2DVECTOR(Instance.Random.Next(1, Instance.Width - 1), Instance.Random.Next(1, Instance.Height - 1)), new R2DVECTOR(0, (float)Instance.Random.NextDouble()), Fonts.ReiserFont);
+                scores.AddMessage("Lost Your Turn!", new R2DVECTOR(Instance.Random.Next(1, Instance.Width - 1), Instance.Random.Next(1, Instance.Height - 1)), new R2DVECTOR(0, (float)Instance.Random.NextDouble()), Fonts.BravavoFont);
                 playerMoveTimer = playerMoveLimit;
                 moveTimer = 0;
             }

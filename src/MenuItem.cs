@@ -37,12 +37,12 @@ namespace Alchemy
                 {
                     if (MouseOver)
                     {
-                        RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Location.X, (int)Location.Y,
+                        RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Location.X, (int)Location.Y,
                             Text, new R4DVECTOR(.5f, .5f, .5f, 1));
                     }
                     else
                     {
-                        RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Location.X, (int)Location.Y,
+                        RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Location.X, (int)Location.Y,
                             Text, new R4DVECTOR(.5f, .5f, .5f, .75f));
                     }
                 }
@@ -50,12 +50,12 @@ namespace Alchemy
                 {
                     if (MouseOver)
                     {
-                        RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Location.X, (int)Location.Y,
+                        RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Location.X, (int)Location.Y,
                             Text, new R4DVECTOR(1f, 1f, 1f, 1));
                     }
                     else
                     {
-                        RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Location.X, (int)Location.Y,
+                        RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Location.X, (int)Location.Y,
                             Text, new R4DVECTOR(1f, 1f, 1f, .75f));
                     }
                 }
@@ -64,12 +64,12 @@ namespace Alchemy
             {
                 if (MouseOver)
                 {
-                    RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Location.X, (int)Location.Y,
+                    RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Location.X, (int)Location.Y,
                         Text, new R4DVECTOR(1f, 1f, 1f, 1));
                 }
                 else
                 {
-                    RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Location.X, (int)Location.Y,
+                    RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Location.X, (int)Location.Y,
                         Text, new R4DVECTOR(1f, 1f, 1f, .75f));
                 }
             }

@@ -104,8 +104,8 @@ namespace Alchemy
                     RScreen2D.Instance.Draw_TextureFont(Fonts.CharacterNames, (int)(Position.X + 50), (int)(Position.Y + 125), Name);
                 }
 
-                RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)(Position.X + 45) + 15, (int)(Position.Y + 195), String.Format("{0}", _score), new R4DVECTOR(0f, 0f, 0f, 1f));
-                RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)(Position.X + 45) + 14, (int)(Position.Y + 194), String.Format("{0}", _score), new R4DVECTOR(1f, 1f, 1f, 1f));
+                RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)(Position.X + 45) + 15, (int)(Position.Y + 195), String.Format("{0}", _score), new R4DVECTOR(0f, 0f, 0f, 1f));
+                RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)(Position.X + 45) + 14, (int)(Position.Y + 194), String.Format("{0}", _score), new R4DVECTOR(1f, 1f, 1f, 1f));
             }
             else
             {
@@ -140,8 +140,8 @@ namespace Alchemy
                     RScreen2D.Instance.Draw_TextureFont(Fonts.CharacterNames, (int)(Position.X + 50), (int)(Position.Y + 125), Name);
                 }
 
-                RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Position.X + 60, (int)Position.Y + 195, string.Format("{0}", _score), new R4DVECTOR(0f, 0f, 0f, 1f));
-                RScreen2D.Instance.Draw_TextureFont(Fonts.ReiserFont, (int)Position.X + 60, (int)Position.Y + 195, string.Format("{0}", _score), new R4DVECTOR(1f, 1f, 1f, 1f));
+                RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Position.X + 60, (int)Position.Y + 195, string.Format("{0}", _score), new R4DVECTOR(0f, 0f, 0f, 1f));
+                RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Position.X + 60, (int)Position.Y + 195, string.Format("{0}", _score), new R4DVECTOR(1f, 1f, 1f, 1f));
             }
 
             if(!GameBoard.Instance.solo)

@@ -112,11 +112,7 @@ namespace Alchemy
                             }
                             else
                             {
-                                Character player;
-                                if (GameBoard.Instance.Player1.Score > GameBoard.Instance.Player2.Score)
-                                    player = GameBoard.Instance.Player1;
-                                else
-                                    player = GameBoard.Instance.Player2;
+                                Character player = GameBoard.Instance.Player1;
 
                                 HighScoreState score = new HighScoreState();
                                 score.AddScore(player);
@@ -458,7 +454,7 @@ namespace Alchemy
                         if ((GameBoard.Instance.Player2.Score > GameBoard.Instance.Player1.Score) && (!GameBoard.Instance.twoPlayer))
                             RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - Fonts.BravavoFont.Measure("You Loose!").X * 0.5f), (int)(GameState.game.Reactor.GetViewport().Height * 0.5f - Fonts.BravavoFont.Measure("You Loose!").Y * 0.5f + Fonts.BravavoFont.Measure("Game Over!").Y + 10), "You Loose!", new R4DVECTOR(1, 1, 1, gameoveralpha));
                     }
-                    if ((GameBoard.Instance.Player2.Score <= GameBoard.Instance.Player1.Score || GameBoard.Instance.twoPlayer) && GameBoard.Instance.solo == false)
+                    if (GameBoard.Instance.solo == false && (GameBoard.Instance.Player2.Score <= GameBoard.Instance.Player1.Score || GameBoard.Instance.twoPlayer))
                         RScreen2D.Instance.Draw_TextureFont(Fonts.Combo, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - Fonts.Combo.Measure("Press (Y) to Add High Score!").X * 0.5f), (int)(GameState.game.Reactor.GetViewport().Height * 0.8f - Fonts.Combo.Measure("Press (Y) to Add High Score!").Y), "Press (Y) to Add High Score!", new R4DVECTOR(1, 1, 1, gameoveralpha));
                     RScreen2D.Instance.Draw_TextureFont(Fonts.Combo, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - (Fonts.Combo.Measure("Press (A) to Reset!").X * 0.5f - 15f)), (int)(GameState.game.Reactor.GetViewport().Height * 0.9f - Fonts.Combo.Measure("Press (A) to Reset!").Y), "Press (A) to Reset!", new R4DVECTOR(1, 1, 1, gameoveralpha));
                 }

@@ -97,7 +97,7 @@ namespace Alchemy
 
         public MainMenuState()
         {
-            
+            SignedInGamer.SignedIn += SignedInGamer_SignedIn;
         }
 
         HighScoreState scores;
