@@ -22,7 +22,7 @@ namespace Microsoft.Xna.Framework.Storage
     {
         internal StorageContainer(string Name)
         {
-            Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Name);
+            Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), Name);
             Directory.CreateDirectory(Path);
         }
 
