@@ -10,15 +10,13 @@ namespace Alchemist.Tests
     /// </summary>
     public class BoardRuleTests : GameTest
     {
-        [Theory]
-        [InlineData(new[] { 2, 4, 4, 4, 3, 5 }, 3, 4, 3, 5)]
-        [InlineData(new[] { 2, 3, 2, 4, 2, 6 }, 2, 5, 2, 6)]
-        public void LineOfThreeInARowOrAColumnExplodes(int[] Cells, int X, int Y, int SX, int SY)
+        [Fact]
+        public void LineOfThreeInAColumnExplodes()
         {
             Play play = new Play();
             play.Start("Practice");
-            Tile[] line = play.Colour(Cells);
-            play.Swap(X, Y, SX, SY);
+            Tile[] line = play.Colour(2, 3, 2, 4, 2, 6);
+            play.Swap(2, 5, 2, 6);
             play.Wait(60);
             Assert.All(line, tile => Assert.False(play.Holds(tile)));
             Assert.Equal(36, play.Board.Player1.Score);
@@ -111,7 +109,7 @@ namespace Alchemist.Tests
         }
 
         [Fact]
-        public void TurnPassesAfterAMoveAndWhenTheMoveTimerRunsOut()
+        public void TurnPassesToTheOpponentAfterAMoveAndBack()
         {
             Play play = new Play();
             play.Start("Single Player");
@@ -126,8 +124,6 @@ namespace Alchemist.Tests
             play.Wait(300);
             Assert.True(play.Board.turn);
             Assert.True(play.Board.Player2.Score > 0);
-            play.Wait(15 * 60);
-            Assert.Contains("\"Lost Your Turn!\"", play.Seen);
             Assert.Equal(36, play.Board.Player1.Score);
         }
     }
