@@ -92,9 +92,7 @@ namespace Alchemist.Tests
         {
             Play play = new Play();
             play.Start("Practice");
-            Tile[] line = play.Colour(2, 4, 4, 4, 3, 5);
-            play.Swap(3, 4, 3, 5);
-            play.Wait(60);
+            Tile[] line = play.Line();
             Assert.Equal(36, play.Board.Player1.Score);
             Assert.Contains("\"+12\"", play.Seen);
             Assert.All(line, tile => Assert.False(play.Holds(tile)));

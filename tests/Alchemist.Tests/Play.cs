@@ -196,12 +196,14 @@ namespace Alchemist.Tests
 
         /// <summary>
         /// A line of three in row 4, by swapping (3, 4) with (3, 5), worth 36; then time for it to explode.
+        /// Returns the line's tiles.
         /// </summary>
-        public void Line(int Pad = 0)
+        public Tile[] Line(int Pad = 0)
         {
-            Colour(2, 4, 4, 4, 3, 5);
+            Tile[] line = Colour(2, 4, 4, 4, 3, 5);
             Swap(3, 4, 3, 5, Pad);
             Wait(60);
+            return line;
         }
 
         /// <summary>
