@@ -231,6 +231,7 @@ namespace Alchemy
                     state.twoplayer = true;
                     GameState.Instance.QueueState(state);
                     IsFinished = true;
+                    Textures.RandomLocation();
                 }
             }
         }

@@ -36,6 +36,8 @@ namespace Alchemist.Tests
             GameBoardState game = Assert.IsType<GameBoardState>(play.Current);
             Assert.True(game.twoplayer);
             Assert.Equal("Player 2", game.options.Player2.Name);
+            play.Wait(1);
+            Assert.StartsWith("location", play.Screen[0]);
         }
 
         [Fact]

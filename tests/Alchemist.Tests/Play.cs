@@ -53,6 +53,7 @@ namespace Alchemist.Tests
             ScoreKeeper.Instance = null;
             EffectManager.Instance = null;
             HighScoreKeeper.Instance = null;
+            Textures.CurrentLocation = 0;
             Game.Init();
             RInput.Instance.Feed("");
             Game.Load();
