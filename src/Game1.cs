@@ -183,8 +183,9 @@ namespace Alchemy
             {
                 state.Render();
             }
-            catch
+            catch (Exception e)
             {
+                REngine.Instance.AddToLog(e.ToString());
             }
         }
 

@@ -861,7 +861,7 @@ namespace Alchemy
 
         static Tile MoveRightTesting(Tile tile, int TestX, int TestY)
         {
-            R2DVECTOR TestPos = tile.BoardPosition;
+            R2DVECTOR TestPos = new R2DVECTOR(TestX, TestY);
 
             if (TestPos.X >= 0 && TestPos.X < Instance.Width - 1)
             {
@@ -1025,6 +1025,10 @@ namespace Alchemy
             if (playerMoveTimer <= 0)
             {
                 turn = !turn;
+                if (InSelection)
+                {
+                    Instance.Tiles[SelectionX, SelectionY].IsSelected = false;
+                }
                 SelectionX = -1;
                 SelectionY = -1;
                 InSelection = false;
@@ -1289,7 +1293,7 @@ namespace Alchemy
                                     {
                                         SelectionYUp = MoveUpTesting(SelectionYUp, x, y + 1);
 
-                                        if (Math.Abs(SelectionYUp.BoardPosition.Y - SelectionYUp.BoardPosition.Y) >= 2)
+                                        if (Math.Abs(SelectionYDown.BoardPosition.Y - SelectionYUp.BoardPosition.Y) >= 2)
                                         {
                                             retVal = true;
                                         }

@@ -211,7 +211,7 @@ namespace Alchemy
                             if (!Instance.Loading)
                             {
 
-                                using (BinaryWriter writer = new BinaryWriter(File.Open(filename, FileMode.Truncate)))
+                                using (BinaryWriter writer = new BinaryWriter(File.Open(filename, FileMode.Create)))
                                 {
 
                                     // Save the score.
@@ -226,8 +226,9 @@ namespace Alchemy
                                 }
                             }
                         }
-                        catch
+                        catch (Exception e)
                         {
+                            Console.WriteLine(e);
                         }
                     }
                 }

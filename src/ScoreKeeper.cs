@@ -82,6 +82,7 @@ namespace Alchemy
                 if (s.Time < 0)
                 {
                     _scores.RemoveAt(i);
+                    i--;
                 }
                 else
                 {
@@ -97,6 +98,7 @@ namespace Alchemy
                 if (m.Time < 0)
                 {
                     Instance._messages.RemoveAt(i);
+                    i--;
                 }
                 else
                 {

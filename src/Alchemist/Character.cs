@@ -141,7 +141,7 @@ namespace Alchemy
                 }
 
                 RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Position.X + 60, (int)Position.Y + 195, string.Format("{0}", _score), new R4DVECTOR(0f, 0f, 0f, 1f));
-                RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Position.X + 60, (int)Position.Y + 195, string.Format("{0}", _score), new R4DVECTOR(1f, 1f, 1f, 1f));
+                RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)Position.X + 59, (int)Position.Y + 194, string.Format("{0}", _score), new R4DVECTOR(1f, 1f, 1f, 1f));
             }
 
             if(!GameBoard.Instance.solo)

@@ -35,7 +35,6 @@ namespace Alchemy
         public void ProcessSpell(Character Player, List<Tile> tiles) 
         {
             int s = Sounds.random.Next(1, 4);
-            int sf = GameBoard.Instance.Random.Next(1, tiles.Count - 1);
             bool spellB = true;
 
             int curSymbol = tiles[0].Symbol;
@@ -82,7 +81,7 @@ namespace Alchemy
                 RSoundFactory.Instance.PlayEffect(Sounds._3N3, 1.5f);
             }
 
-            if ((tiles[sf].Symbol == 0) && tiles[sf - 1].Symbol == 3)
+            if (SpellPair(tiles, 3, 0))
             {
                 RSoundFactory.Instance.PlayEffect(Sounds.Spell[s], 1.0f);
 
@@ -111,7 +110,7 @@ namespace Alchemy
                 }
             }
 
-            if ((tiles[sf].Symbol == 1) && tiles[sf - 1].Symbol == 0)
+            if (SpellPair(tiles, 0, 1))
             {
                 RSoundFactory.Instance.PlayEffect(Sounds.Spell[s], 1.0f);
 
@@ -140,7 +139,7 @@ namespace Alchemy
                 }
             }
 
-            if ((tiles[sf].Symbol == 5) && tiles[sf - 1].Symbol == 2)
+            if (SpellPair(tiles, 2, 5))
             {
                 RSoundFactory.Instance.PlayEffect(Sounds.Spell[s], 1.0f);
 
@@ -182,6 +181,21 @@ namespace Alchemy
             }
         }
 
+        /// <summary>
+        /// Does the chain hold the symbol First followed by the symbol Second?
+        /// </summary>
+        static bool SpellPair(List<Tile> tiles, int First, int Second)
+        {
+            for (int i = 1; i < tiles.Count; i++)
+            {
+                if (tiles[i - 1].Symbol == First && tiles[i].Symbol == Second)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void Render()
         {
             try
@@ -218,6 +232,7 @@ namespace Alchemy
                         if (((SymbolEffect)Instance._effects[i]).alpha < 0)
                         {
                             Instance._effects.RemoveAt(i);
+                            i--;
                         }
                     }
                 }

@@ -411,7 +411,7 @@ namespace Alchemy
                     RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - Fonts.BravavoFont.Measure(message + " Paused\r\nPress Back to Quit").X * 0.5f), (int)(GameState.game.Reactor.GetViewport().Height * 0.5f - Fonts.BravavoFont.Measure(message + " Paused\r\nPress Back to Quit").Y * 0.5f), message + " Paused\r\nPress Back to Quit", new R4DVECTOR(1, 1, 1, 1));
                 }
                 GamePadState mainPad = RInput.Instance.GetControllerState(GameState.game.PlayerIndex);
-                if (!mainPad.IsConnected && GameState.game.PlayerIndex == 0)
+                if (!mainPad.IsConnected)
                 {
                     R2DVECTOR message = Fonts.Menu.Measure("  Please Reconnect\r\nPlayer 1 Controller");
                     GameBoard.Instance.paused = true;
@@ -454,7 +454,7 @@ namespace Alchemy
                         if ((GameBoard.Instance.Player2.Score > GameBoard.Instance.Player1.Score) && (!GameBoard.Instance.twoPlayer))
                             RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - Fonts.BravavoFont.Measure("You Loose!").X * 0.5f), (int)(GameState.game.Reactor.GetViewport().Height * 0.5f - Fonts.BravavoFont.Measure("You Loose!").Y * 0.5f + Fonts.BravavoFont.Measure("Game Over!").Y + 10), "You Loose!", new R4DVECTOR(1, 1, 1, gameoveralpha));
                     }
-                    if (GameBoard.Instance.solo == false && (GameBoard.Instance.Player2.Score <= GameBoard.Instance.Player1.Score || GameBoard.Instance.twoPlayer))
+                    if (GameBoard.Instance.solo == false && (GameBoard.Instance.Player2.Score < GameBoard.Instance.Player1.Score || GameBoard.Instance.twoPlayer))
                         RScreen2D.Instance.Draw_TextureFont(Fonts.Combo, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - Fonts.Combo.Measure("Press (Y) to Add High Score!").X * 0.5f), (int)(GameState.game.Reactor.GetViewport().Height * 0.8f - Fonts.Combo.Measure("Press (Y) to Add High Score!").Y), "Press (Y) to Add High Score!", new R4DVECTOR(1, 1, 1, gameoveralpha));
                     RScreen2D.Instance.Draw_TextureFont(Fonts.Combo, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - (Fonts.Combo.Measure("Press (A) to Reset!").X * 0.5f - 15f)), (int)(GameState.game.Reactor.GetViewport().Height * 0.9f - Fonts.Combo.Measure("Press (A) to Reset!").Y), "Press (A) to Reset!", new R4DVECTOR(1, 1, 1, gameoveralpha));
                 }

@@ -213,7 +213,7 @@ namespace Alchemy
                     go.Player2.Name = go.Player1.Name +"(1)";
                     try
                     {
-                        Microsoft.Xna.Framework.GamerServices.SignedInGamer g = SignedInGamer.SignedInGamers[1];
+                        Microsoft.Xna.Framework.GamerServices.SignedInGamer g = SignedInGamer.SignedInGamers[PlayerIndex.Two];
 
                         go.Player2.Name = g.Gamertag;
                     }
@@ -467,7 +467,7 @@ namespace Alchemy
                                                 go.Player2.Name = go.Player1.Name + "(1)";
                                                 try
                                                 {
-                                                    Microsoft.Xna.Framework.GamerServices.SignedInGamer g = SignedInGamer.SignedInGamers[1];
+                                                    Microsoft.Xna.Framework.GamerServices.SignedInGamer g = SignedInGamer.SignedInGamers[PlayerIndex.Two];
 
                                                     go.Player2.Name = g.Gamertag;
                                                 }
@@ -573,6 +573,12 @@ namespace Alchemy
                     RSoundFactory.Instance.PlayEffect(Sounds.SuperCombo, 0.7f, 0f);
                     HideHelp();
                 }
+            }
+            MouseDown = clickDown;
+
+            if (IsFinished)
+            {
+                SignedInGamer.SignedIn -= SignedInGamer_SignedIn;
             }
         }
 

@@ -62,18 +62,19 @@ namespace Alchemist.Tests
         }
 
         [Theory]
-        [InlineData(2, 2, "ex atte remi")]
-        [InlineData(3, 0, "anon mer incante")]
-        [InlineData(0, 1, "cor kun tasi")]
-        [InlineData(2, 5, "thorim ex rie")]
-        public void SymbolsOfALineCastTheirSpell(int First, int Second, string Spell)
+        [InlineData(2, 2, 2, "ex atte remi")]
+        [InlineData(3, 0, 3, "anon mer incante")]
+        [InlineData(0, 1, 3, "cor kun tasi")]
+        [InlineData(2, 5, 3, "thorim ex rie")]
+        [InlineData(4, 3, 0, "anon mer incante")]
+        public void SymbolsOfALineCastTheirSpell(int First, int Second, int Third, string Spell)
         {
             Play play = new Play();
             play.Start("Practice");
             Tile[] line = play.Colour(2, 4, 4, 4, 3, 5, 7, 0, 0, 8);
             line[0].Symbol = First;
             line[2].Symbol = Second;
-            line[1].Symbol = First == Second ? First : 3;
+            line[1].Symbol = Third;
             play.Swap(3, 4, 3, 5);
             List<Tile> cleared = new List<Tile>();
             for (int x = 0; x < play.Board.Width; x++)

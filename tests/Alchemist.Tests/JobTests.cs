@@ -169,6 +169,15 @@ namespace Alchemist.Tests
             {
                 play.Wait(10);
             }
+            play.Press(3, 4);
+            while (play.Board.turn)
+            {
+                play.Wait(10);
+            }
+            while (!play.Board.turn)
+            {
+                play.Wait(10);
+            }
             play.Line();
             Assert.False(play.Board.turn);
             play.Wait(37600);
@@ -190,6 +199,7 @@ namespace Alchemist.Tests
             Assert.IsType<HighScoreState>(play.Current);
             Assert.Contains("\"1) Player 1\"", play.Screen);
             Assert.Contains("\"36\"", play.Screen);
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Alchemist", "highscores.stuff"));
             play.Run("110 0", "1 0 A", "60 0");
             Assert.IsType<MainMenuState>(play.Current);
 

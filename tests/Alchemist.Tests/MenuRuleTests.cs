@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Alchemy;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -38,6 +39,27 @@ namespace Alchemist.Tests
             Assert.Equal("Player 2", game.options.Player2.Name);
             play.Wait(1);
             Assert.StartsWith("location", play.Screen[0]);
+        }
+
+        [Fact]
+        public void SecondGamerSigningInWithoutTheFirstStartsATwoPlayerGame()
+        {
+            Guide.IsTrialMode = false;
+            Play play = new Play();
+            play.Run("1 1");
+            GameBoardState game = Assert.IsType<GameBoardState>(play.Current);
+            Assert.Equal("Player 2", game.options.Player2.Name);
+        }
+
+        [Fact]
+        public void SecondGamerSigningInDuringAGameStartsNothing()
+        {
+            Guide.IsTrialMode = false;
+            Play play = new Play();
+            play.Title();
+            play.Choose("Practice");
+            play.Run("1 1");
+            Assert.Null(typeof(GameState).GetField("nextState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameState.Instance));
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace Alchemy
             var Player = (Character)result.AsyncState;
             if (result.IsCompleted)
             {
-                string name = Guide.EndShowKeyboardInput(result);
+                string name = Guide.EndShowKeyboardInput(result) ?? Player.Name;
                 HighScore score = new HighScore();
                 score.Name = name;
                 score.Score = Player.Score;
@@ -105,7 +105,7 @@ namespace Alchemy
             var Player = (Character)result.AsyncState;
             if (result.IsCompleted)
             {
-                string name = Guide.EndShowKeyboardInput(result);
+                string name = Guide.EndShowKeyboardInput(result) ?? Player.Name;
                 HighScore score = new HighScore();
                 score.Name = name;
                 score.Score = Player.Score;
