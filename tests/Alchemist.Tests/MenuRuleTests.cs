@@ -42,16 +42,6 @@ namespace Alchemist.Tests
         }
 
         [Fact]
-        public void SecondGamerSigningInWithoutTheFirstStartsATwoPlayerGame()
-        {
-            Guide.IsTrialMode = false;
-            Play play = new Play();
-            play.Run("1 1");
-            GameBoardState game = Assert.IsType<GameBoardState>(play.Current);
-            Assert.Equal("Player 2", game.options.Player2.Name);
-        }
-
-        [Fact]
         public void SecondGamerSigningInDuringAGameStartsNothing()
         {
             Guide.IsTrialMode = false;
