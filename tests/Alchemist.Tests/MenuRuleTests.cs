@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Alchemy;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -49,7 +48,7 @@ namespace Alchemist.Tests
             play.Title();
             play.Choose("Practice");
             play.Run("1 1");
-            Assert.Null(typeof(GameState).GetField("nextState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameState.Instance));
+            Assert.Null(play.Queued);
         }
 
         [Fact]

@@ -59,8 +59,7 @@ namespace Alchemist.Tests
             Game.Load();
             if (!splash)
             {
-                FieldInfo next = typeof(GameState).GetField("nextState", BindingFlags.NonPublic | BindingFlags.Instance);
-                SpinWait.SpinUntil(() => next.GetValue(GameState.Instance) != null);
+                SpinWait.SpinUntil(() => Queued != null);
                 Current.IsFinished = true;
                 Game.Frame();
             }
@@ -69,6 +68,14 @@ namespace Alchemist.Tests
         public State Current
         {
             get { return GameState.Instance.GetStateObject(); }
+        }
+
+        /// <summary>
+        /// The state queued to come next, if any.
+        /// </summary>
+        public State Queued
+        {
+            get { return (State)typeof(GameState).GetField("nextState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameState.Instance); }
         }
 
         /// <summary>
