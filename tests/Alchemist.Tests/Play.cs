@@ -171,10 +171,12 @@ namespace Alchemist.Tests
 
         /// <summary>
         /// A board without a line, and without a spell in the lines that the tests make on it:
-        /// colours 0 to 3 in a repeating square of four, symbols 3 and 4.
+        /// colours 0 to 3 in a repeating square of four, symbols 3 and 4. The tiles that drop in
+        /// after it come from a fresh seed, whatever the board drew before.
         /// </summary>
         public void Deal()
         {
+            Board.Random = new Random(1);
             Paint((x, y) => x % 2 + 2 * (y % 2), (x, y) => (x + y) % 3 == 0 ? 4 : 3);
         }
 
