@@ -122,8 +122,8 @@ namespace Alchemy
             try
             {
                 Instance.Tiles[x, y] = new Tile();
-                Instance.Tiles[x, y].BoardPosition = new R2DVECTOR((float)x, (float)y);
-                Instance.Tiles[x, y].Drop(new R2DVECTOR((float)(Instance.Top.X + (x * 64)), (float)(Instance.Top.Y + (y * 64))));
+                Instance.Tiles[x, y].BoardPosition = new R2DVECTOR(x, y);
+                Instance.Tiles[x, y].Drop(new R2DVECTOR(Instance.Top.X + (x * 64), Instance.Top.Y + (y * 64)));
                 Instance.Tiles[x, y].Color = Instance.Random.Next(0, 6);
                 Instance.Tiles[x, y].Symbol = Instance.Random.Next(0, 6);
             }
@@ -257,7 +257,7 @@ namespace Alchemy
             Microsoft.Xna.Framework.Graphics.Viewport vp = GameState.game.Reactor.GetViewport();
             R2DVECTOR boardPos = new R2DVECTOR((vp.Width * 0.5f) - (1280 * 0.5f),
             GameState.game.Reactor.GetViewport().Height * 0.5f - (720 * 0.5f));
-            RScreen2D.Instance.Draw_Texture2D(Textures.GameBoard, (int)boardPos.X, (int)boardPos.Y + 50, 1280, 720, 1, 1, new R4DVECTOR(1, 1, 1, boardalpha + 0f));
+            RScreen2D.Instance.Draw_Texture2D(Textures.GameBoard, (int)boardPos.X, (int)boardPos.Y + 50, 1280, 720, 1, 1, new R4DVECTOR(1, 1, 1, boardalpha));
 
             {
                 R2DVECTOR top = Instance.Top;
@@ -400,8 +400,8 @@ namespace Alchemy
                 Tile SelectionXLeft = MoveLeftMatching(SelectionTile);
                 Tile SelectionXRight = MoveRightMatching(SelectionXLeft);
 
-                float offsetX = (float)Math.Abs(SelectionXRight.BoardPosition.X - SelectionXLeft.BoardPosition.X);
-                float offsetY = (float)Math.Abs(SelectionYDown.BoardPosition.Y - SelectionYUp.BoardPosition.Y);
+                float offsetX = Math.Abs(SelectionXRight.BoardPosition.X - SelectionXLeft.BoardPosition.X);
+                float offsetY = Math.Abs(SelectionYDown.BoardPosition.Y - SelectionYUp.BoardPosition.Y);
 
                 if (offsetX == 0 && offsetY >= 2)
                 {

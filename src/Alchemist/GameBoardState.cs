@@ -375,7 +375,7 @@ namespace Alchemy
             }
             if (boardalpha <= 0.5f)
             {
-                RScreen2D.Instance.Draw_Texture2D(Textures.GameBoard, (int)Top.X, (int)Top.Y + 50, 1280, 720, 1, 1, new R4DVECTOR(1, 1, 1, boardalpha + 0.0f));
+                RScreen2D.Instance.Draw_Texture2D(Textures.GameBoard, (int)Top.X, (int)Top.Y + 50, 1280, 720, 1, 1, new R4DVECTOR(1, 1, 1, boardalpha));
             }
             if (boardalpha > 0.5f)
             {
@@ -403,9 +403,7 @@ namespace Alchemy
                 }
                 if (GameBoard.Instance.paused)
                 {
-                    string message = "";
-
-                    message = "  Player " + whopaused;
+                    string message = "  Player " + whopaused;
 
                     RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - Fonts.BravavoFont.Measure(message + " Paused\r\nPress Back to Quit").X * 0.5f)-1, (int)(GameState.game.Reactor.GetViewport().Height * 0.5f - Fonts.BravavoFont.Measure(message + " Paused\r\nPress Back to Quit").Y * 0.5f)-1, message + " Paused\r\nPress Back to Quit", new R4DVECTOR(0, 0, 0, 1));
                     RScreen2D.Instance.Draw_TextureFont(Fonts.BravavoFont, (int)(GameState.game.Reactor.GetViewport().Width * 0.5f - Fonts.BravavoFont.Measure(message + " Paused\r\nPress Back to Quit").X * 0.5f), (int)(GameState.game.Reactor.GetViewport().Height * 0.5f - Fonts.BravavoFont.Measure(message + " Paused\r\nPress Back to Quit").Y * 0.5f), message + " Paused\r\nPress Back to Quit", new R4DVECTOR(1, 1, 1, 1));

@@ -248,7 +248,7 @@ namespace Alchemy
                         if (c.IsButtonDown(Buttons.A) || c.IsButtonDown(Buttons.Start))
                         {
                             GameState.game.PlayerIndex = 0;
-                            helpActiveTimer = 000f;
+                            helpActiveTimer = 0f;
                             checkPlayerIndex = false;
                             RSoundFactory.Instance.PlayEffect(Sounds.SuperCombo, 0.7f, 0f);
 
@@ -260,7 +260,7 @@ namespace Alchemy
                         if (c.IsButtonDown(Buttons.A) || c.IsButtonDown(Buttons.Start))
                         {
                             GameState.game.PlayerIndex = 1;
-                            helpActiveTimer = 000f;
+                            helpActiveTimer = 0f;
                             checkPlayerIndex = false;
                             RSoundFactory.Instance.PlayEffect(Sounds.SuperCombo, 0.7f, 0f);
 
@@ -272,7 +272,7 @@ namespace Alchemy
                         if (c.IsButtonDown(Buttons.A) || c.IsButtonDown(Buttons.Start))
                         {
                             message = "Controller 3 Not Supported";
-                            helpActiveTimer = 000f;                           
+                            helpActiveTimer = 0f;                           
                         }
                     }
                     c = RInput.Instance.GetControllerState(3);
@@ -281,7 +281,7 @@ namespace Alchemy
                         if (c.IsButtonDown(Buttons.A) || c.IsButtonDown(Buttons.Start))
                         {
                             message = "Controller 4 Not Supported";
-                            helpActiveTimer = 000f;
+                            helpActiveTimer = 0f;
                         }
                     }
                 }

@@ -140,18 +140,18 @@ namespace Alchemy.Effects
             {
                 //red
                 RScreen2D.Instance.Draw_Texture2D(Textures.SpellEffects[effect],
-                    (int)Position.X - (int)((float)256 * scale),
-                    (int)Position.Y - (int)((float)256 * scale),
-                    (int)((float)512 * (1.0f * scale)), (int)((float)512 * (1.0f * scale)),
+                    (int)Position.X - (int)(256 * scale),
+                    (int)Position.Y - (int)(256 * scale),
+                    (int)(512 * scale), (int)(512 * scale),
                     0, 0, 512, 512, 1, 1, new R4DVECTOR(0.5f, 0.0f, 0.0f, alpha), spin);
             }
             else if (color == 1)
             {
                 //yellow
 				RScreen2D.Instance.Draw_Texture2D(Textures.SpellEffects[effect],
-					(int)Position.X - (int)((float)256 * scale),
-					(int)Position.Y - (int)((float)256 * scale),
-					(int)((float)512 * (1.0f * scale)), (int)((float)512 * (1.0f * scale)),
+					(int)Position.X - (int)(256 * scale),
+					(int)Position.Y - (int)(256 * scale),
+					(int)(512 * scale), (int)(512 * scale),
 					0, 0, 512, 512, 1, 1,
 					new R4DVECTOR(0.62f, 0.44f, 0.0f, alpha),
 					spin);
@@ -160,9 +160,9 @@ namespace Alchemy.Effects
             {
                 //green
 				RScreen2D.Instance.Draw_Texture2D(Textures.SpellEffects[effect],
-					(int)Position.X - (int)((float)256 * scale),
-					(int)Position.Y - (int)((float)256 * scale),
-					(int)((float)512 * (1.0f * scale)), (int)((float)512 * (1.0f * scale)),
+					(int)Position.X - (int)(256 * scale),
+					(int)Position.Y - (int)(256 * scale),
+					(int)(512 * scale), (int)(512 * scale),
 					0, 0, 512, 512, 1, 1,
 					new R4DVECTOR(0.3f, 0.38f, 0.0f, alpha),
 					spin);
@@ -171,9 +171,9 @@ namespace Alchemy.Effects
             {
                 //blue
 				RScreen2D.Instance.Draw_Texture2D(Textures.SpellEffects[effect],
-					(int)Position.X - (int)((float)256 * scale),
-					(int)Position.Y - (int)((float)256 * scale),
-					(int)((float)512 * (1.0f * scale)), (int)((float)512 * (1.0f * scale)),
+					(int)Position.X - (int)(256 * scale),
+					(int)Position.Y - (int)(256 * scale),
+					(int)(512 * scale), (int)(512 * scale),
 					0, 0, 512, 512, 1, 1,
 					new R4DVECTOR(0.0f, 0.34f, 0.43f, alpha),
 					spin);
@@ -182,9 +182,9 @@ namespace Alchemy.Effects
             {
                 //black
 				RScreen2D.Instance.Draw_Texture2D(Textures.SpellEffects[effect],
-					(int)Position.X - (int)((float)256 * scale),
-					(int)Position.Y - (int)((float)256 * scale),
-					(int)((float)512 * (1.0f * scale)), (int)((float)512 * (1.0f * scale)),
+					(int)Position.X - (int)(256 * scale),
+					(int)Position.Y - (int)(256 * scale),
+					(int)(512 * scale), (int)(512 * scale),
 					0, 0, 512, 512, 1, 1,
 					new R4DVECTOR(0.1f, 0.12f, 0.15f, alpha),
 					spin);
@@ -193,9 +193,9 @@ namespace Alchemy.Effects
             {
                 //white
 				RScreen2D.Instance.Draw_Texture2D(Textures.SpellEffects[effect],
-					(int)Position.X - (int)((float)256 * scale),
-					(int)Position.Y - (int)((float)256 * scale),
-					(int)((float)512 * (1.0f * scale)), (int)((float)512 * (1.0f * scale)),
+					(int)Position.X - (int)(256 * scale),
+					(int)Position.Y - (int)(256 * scale),
+					(int)(512 * scale), (int)(512 * scale),
 					0, 0, 512, 512, 1, 1,
 					new R4DVECTOR(0.8f, 0.8f, 0.8f, alpha),
 					spin);

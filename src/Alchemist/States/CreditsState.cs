@@ -19,9 +19,9 @@ namespace Alchemy
 
         public override void Render2D()
         {
-            float x = ((float)REngine.Instance.GetViewport().Width / 2.0f);
+            float x = REngine.Instance.GetViewport().Width / 2.0f;
             x = x - (720 / 2);
-            RScreen2D.Instance.Draw_Texture2D(Textures.Credits, (int)x, (int)y, (int)(720), (int)1280, 1, 1);
+            RScreen2D.Instance.Draw_Texture2D(Textures.Credits, (int)x, (int)y, 720, 1280, 1, 1);
         }
 
         public override void Update()
