@@ -308,35 +308,35 @@ namespace Alchemy
                     int colorStatus = Instance.Tiles[SelectionX, SelectionY].Color;
 
                     R2DVECTOR pos = Instance.Tiles[SelectionX, SelectionY].Position();
-                    R4DVECTOR hostile = new R4DVECTOR();
+                    R4DVECTOR tint = new R4DVECTOR();
 
                     if (colorStatus == 0)
                     {
-                        hostile = new R4DVECTOR(0.5f, 0, 0, 1);
+                        tint = new R4DVECTOR(0.5f, 0, 0, 1);
                     }
                     else if (colorStatus == 1)
                     {
-                        hostile = new R4DVECTOR(0.62f, 0.44f, 0, 1);
+                        tint = new R4DVECTOR(0.62f, 0.44f, 0, 1);
                     }
                     else if (colorStatus == 2)
                     {
-                        hostile = new R4DVECTOR(0.3f, 0.38f, 0, 1);
+                        tint = new R4DVECTOR(0.3f, 0.38f, 0, 1);
                     }
                     else if (colorStatus == 3)
                     {
-                        hostile = new R4DVECTOR(0, 0.34f, 0.43f, 1);
+                        tint = new R4DVECTOR(0, 0.34f, 0.43f, 1);
                     }
                     else if (colorStatus == 4)
                     {
-                        hostile = new R4DVECTOR(0, 0, 0, 1);
+                        tint = new R4DVECTOR(0, 0, 0, 1);
                     }
                     else
                     {
-                        hostile = new R4DVECTOR(0.8f, 0.8f, 0.8f, 1);
+                        tint = new R4DVECTOR(0.8f, 0.8f, 0.8f, 1);
                     }
 
                     RScreen2D.Instance.Draw_Texture2D(Textures.SelectedTile, (int)pos.X - 32, (int)pos.Y - 32, 128, 128, 0, 0, 128, 128, 1, 1, new R4DVECTOR(1, 1, 1, 1), spin);
-                    RScreen2D.Instance.Draw_Texture2D(Textures.SelectedTile, (int)pos.X - 32, (int)pos.Y - 32, 128, 128, 0, 0, 128, 128, 1, 1, hostile, spin);
+                    RScreen2D.Instance.Draw_Texture2D(Textures.SelectedTile, (int)pos.X - 32, (int)pos.Y - 32, 128, 128, 0, 0, 128, 128, 1, 1, tint, spin);
                 }
 
 
@@ -495,9 +495,9 @@ namespace Alchemy
                             Sounds.PlayTileExplode(SelectionTile);
                     }
                     Instance.Matched = true;
-                    for (int page = 0; page <= offsetY; page++)
+                    for (int i = 0; i <= offsetY; i++)
                     {
-                        Tile a = Instance.Tiles[(int)SelectionYUp.BoardPosition.X, (int)SelectionYUp.BoardPosition.Y + page];
+                        Tile a = Instance.Tiles[(int)SelectionYUp.BoardPosition.X, (int)SelectionYUp.BoardPosition.Y + i];
                         if (!Instance.testMatch)
                         {
                             if (a != null)
@@ -510,11 +510,11 @@ namespace Alchemy
                                     
                                     if (!Instance.turn)
                                     {
-                                        Instance.scores.AddScore(Instance.Player1, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(x, SelectionYUp.BoardPosition.Y + page), new R2DVECTOR(0, -1), a.Color);
+                                        Instance.scores.AddScore(Instance.Player1, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(x, SelectionYUp.BoardPosition.Y + i), new R2DVECTOR(0, -1), a.Color);
                                     }
                                     else
                                     {
-                                        Instance.scores.AddScore(Instance.Player2, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(x, SelectionYUp.BoardPosition.Y + page), new R2DVECTOR(0, -1), a.Color);
+                                        Instance.scores.AddScore(Instance.Player2, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(x, SelectionYUp.BoardPosition.Y + i), new R2DVECTOR(0, -1), a.Color);
                                     }
                                     SymbolEffect se = new SymbolEffect();
                                     se.Init(pos, a.Symbol,a.Color);
@@ -538,9 +538,9 @@ namespace Alchemy
                             Sounds.PlayTileExplode(SelectionTile);
                     }
                     Instance.Matched = true;
-                    for (int page = 0; page <= offsetX; page++)
+                    for (int i = 0; i <= offsetX; i++)
                     {
-                        Tile b = Instance.Tiles[(int)SelectionXLeft.BoardPosition.X + page, (int)SelectionXLeft.BoardPosition.Y];
+                        Tile b = Instance.Tiles[(int)SelectionXLeft.BoardPosition.X + i, (int)SelectionXLeft.BoardPosition.Y];
                         if (!Instance.testMatch)
                         {
                             if (b != null)
@@ -552,11 +552,11 @@ namespace Alchemy
                                     
                                     if (!Instance.turn)
                                     {
-                                        Instance.scores.AddScore(Instance.Player1, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(SelectionXLeft.BoardPosition.X + page, y), new R2DVECTOR(0, -1),  SelectionTile.Color);
+                                        Instance.scores.AddScore(Instance.Player1, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(SelectionXLeft.BoardPosition.X + i, y), new R2DVECTOR(0, -1),  SelectionTile.Color);
                                     }
                                     else
                                     {
-                                        Instance.scores.AddScore(Instance.Player2, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(SelectionXLeft.BoardPosition.X + page, y), new R2DVECTOR(0, -1),  SelectionTile.Color);
+                                        Instance.scores.AddScore(Instance.Player2, (3 * (Instance.ComboMultiplyer + 1)) * (int)(offsetX + offsetY), new R2DVECTOR(SelectionXLeft.BoardPosition.X + i, y), new R2DVECTOR(0, -1),  SelectionTile.Color);
                                     }
                                     SymbolEffect se = new SymbolEffect();
                                     se.Init(pos, b.Symbol, b.Color);

@@ -35,7 +35,7 @@ namespace Alchemy
         public void ProcessSpell(Character Player, List<Tile> tiles) 
         {
             int s = Sounds.random.Next(1, 4);
-            bool spellB = true;
+            bool sameSymbol = true;
 
             int curSymbol = tiles[0].Symbol;
 
@@ -43,11 +43,11 @@ namespace Alchemy
             {
                 if (curSymbol != t.Symbol)
                 {
-                    spellB = false;
+                    sameSymbol = false;
                 }
             }
 
-            if (spellB)
+            if (sameSymbol)
             {
                 for (int i = 0; i < tiles.Count; i++)
                 {

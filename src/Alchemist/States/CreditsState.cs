@@ -26,7 +26,7 @@ namespace Alchemy
 
         public override void Update()
         {
-            bool item1 = RInput.Instance.GetControllerState(GameState.game.PlayerIndex).IsButtonDown(Buttons.A);
+            bool clickDown = RInput.Instance.GetControllerState(GameState.game.PlayerIndex).IsButtonDown(Buttons.A);
             
             if (!started)
             {
@@ -36,7 +36,7 @@ namespace Alchemy
             else
             {
                 y -= 0.8f;
-                if (y < -1 * (1280) || (item1 && y < REngine.Instance.GetViewport().Height / 1.2))
+                if (y < -1 * (1280) || (clickDown && y < REngine.Instance.GetViewport().Height / 1.2))
                 {
                     GameState.game.Exit();
                 }

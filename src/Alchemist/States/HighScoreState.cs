@@ -218,8 +218,8 @@ namespace Alchemy
                 fadeDir = !fadeDir;
             }
 
-            bool item1 = false;
-            bool item2 = false;
+            bool clickDown1 = false;
+            bool clickDown2 = false;
 
             if (opening > 100)
             {
@@ -229,7 +229,7 @@ namespace Alchemy
                     PlayerMousePos.X += state.ThumbSticks.Left.X * 5;
                     PlayerMousePos.Y -= state.ThumbSticks.Left.Y * 5;
                     GameState.game.PlayerMousePos = PlayerMousePos;
-                    item1 = state.IsButtonDown(Buttons.A);
+                    clickDown1 = state.IsButtonDown(Buttons.A);
                 }
                 state = RInput.Instance.GetControllerState(1);
                 if (state.IsConnected)
@@ -237,26 +237,26 @@ namespace Alchemy
                     PlayerMousePos.X += state.ThumbSticks.Left.X * 5;
                     PlayerMousePos.Y -= state.ThumbSticks.Left.Y * 5;
                     GameState.game.PlayerMousePos = PlayerMousePos;
-                    item2 = state.IsButtonDown(Buttons.A);
+                    clickDown2 = state.IsButtonDown(Buttons.A);
                 }
             }
 
             if (MouseDown)
             {
-                if (item1 || item2)
+                if (clickDown1 || clickDown2)
                 {
                     MouseDown = true;
                 }
             }
 
-            if (MouseDown && !item1 && !item2)
+            if (MouseDown && !clickDown1 && !clickDown2)
             {
                 MouseDown = false;
             }
 
             ++opening;
             highTimer += 0.1f;
-            if (item1 || item2)
+            if (clickDown1 || clickDown2)
             {
                 if (!MouseDown && highTimer > 10f && !closing)
                 {
