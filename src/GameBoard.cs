@@ -377,7 +377,7 @@ namespace Alchemy
         }
         static void DoubleCheckDrop()
         {
-            for (int x = 0; x < 8; x++)
+            for (int x = 0; x < Instance.Width; x++)
             {
                 if (Instance.Tiles[x, 0] == null)
                 {
